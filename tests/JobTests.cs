@@ -16,11 +16,12 @@ public class JobTests
     static readonly string SkyboxQuad = Regex.Escape(BlackClear) + @"\nGL ortho quad .* texture Nebula\ncamera Main";
     readonly string config = Directory.CreateTempSubdirectory().FullName;
     readonly string pack = Directory.CreateTempSubdirectory().FullName;
+    readonly string nebula;
 
     public JobTests()
     {
-        Directory.CreateDirectory(Path.Combine(pack, "Textures", "Backgrounds"));
-        File.Copy(Path.Combine(Root, CalsaRa, "Textures", "Backgrounds", "Blank.png"), Path.Combine(pack, "Textures", "Backgrounds", "Nebula.png"));
+        nebula = Path.Combine(Directory.CreateDirectory(Path.Combine(pack, "Textures", "Backgrounds")).FullName, "Nebula.png");
+        File.Copy(Path.Combine(Root, CalsaRa, "Textures", "Backgrounds", "Blank.png"), nebula);
     }
 
     static string FindRoot(string dir) => File.Exists(Path.Combine(dir, "Mods.slnx")) ? dir : FindRoot(Path.GetDirectoryName(dir));
@@ -77,7 +78,7 @@ public class JobTests
         Assert.EndsWith("(*) None (black background)\n( ) Nebula\n( ) Blank\n[NoPlanetBG] BackgroundRenderer initialized.\n" + BlackClear + "\ncamera Main: clear Skybox Color { r = 0, g = 0, b = 0, a = 0 }\n", none);
 
         Run(Window + " click Nebula");
-        File.Delete(Path.Combine(pack, "Textures", "Backgrounds", "Nebula.png"));
+        File.Delete(nebula);
         string missing = Run(Window + " skybox background on frame");
         Assert.Contains("Warning: [NoPlanetBG] Background texture not found: Nebula", missing);
         Assert.DoesNotContain("(*)", missing);
